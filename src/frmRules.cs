@@ -779,6 +779,7 @@ namespace SpeechRulesEditor
 			string currentRule = "";
 			string currentItem = "";
 
+			lbRules.SelectedIndex = BindingContext[lbRules.DataSource].Position;
 			drCurrent = (System.Data.DataRowView)lbRules.SelectedItem;
 			ruleIndex = (Int32)drCurrent[0];
 			currentRule = drCurrent[1].ToString();
@@ -810,6 +811,7 @@ namespace SpeechRulesEditor
 
 			// Read after the DataSource is set so the selection belongs to the new view. A rule
 			// with no triggers gives null, and the catch turns that into an empty box.
+			lbTriggers.SelectedIndex = BindingContext[lbTriggers.DataSource].Position;
 			drCurrent = (System.Data.DataRowView)lbTriggers.SelectedItem;
 			try 
 			{
@@ -821,6 +823,7 @@ namespace SpeechRulesEditor
 			}
 			txtNewTrigger.Text = currentItem;
 
+			lbResponses.SelectedIndex = BindingContext[lbResponses.DataSource].Position;
 			drCurrent = (System.Data.DataRowView)lbResponses.SelectedItem;
 			try
 			{
@@ -941,6 +944,7 @@ namespace SpeechRulesEditor
 				else if (result == DialogResult.Cancel)
 				{
 					Close();
+					return;
 				}
 			}
 			// The views are first created here; until a read reaches this point, dvRules,
