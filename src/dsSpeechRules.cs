@@ -7,12 +7,10 @@ namespace SpeechRulesEditor
 	/// The data set that frmRules edits and that Data\SpeechRules.xml holds. Column 0 of the
 	/// rules, triggers and responses is the rule's index, column 1 their text.
 	/// </summary>
-	public class dsSpeechRules : System.Data.DataSet
+	public class dsSpeechRules : DataSet
 	{
 		public dsSpeechRules()
 		{
-			DataSetName = "dsSpeechRules";
-
 			DataTable dtRules = Tables.Add("dtRules");
 			DataColumn ruleIndex = dtRules.Columns.Add("index", typeof(Int32));
 			// New rules are numbered by the table; dsMerge reads the number back after Add.
