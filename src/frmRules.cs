@@ -1012,9 +1012,18 @@ namespace SpeechRulesEditor
 					// dsSpeechRules2 is cleared first so rows from an earlier merge are not
 					// imported again.
 					dsSpeechRules2.Clear();
-					using (XmlReader reader = XmlReader.Create(filename, SafeReaderSettings()))
+					try
 					{
-						dsSpeechRules2.ReadXml(reader, XmlReadMode.InferSchema);
+						using (XmlReader reader = XmlReader.Create(filename, SafeReaderSettings()))
+						{
+							dsSpeechRules2.ReadXml(reader, XmlReadMode.InferSchema);
+						}
+					}
+					catch (Exception ex)
+					{
+						MessageBox.Show(this, ex.Message, "Error Reading XML", MessageBoxButtons.OK,
+							MessageBoxIcon.Exclamation);
+						return;
 					}
 					dsMerge();
 					didImportXML = true;
@@ -1256,6 +1265,8 @@ namespace SpeechRulesEditor
 				return;
 
 			System.Data.DataRowView drUpdRespond = (DataRowView)lbResponses.SelectedItem;
+			if (drUpdRespond == null)
+				return;
 			// Column names are used here rather than positions; the text is only for the
 			// confirmation.
 			string oldResponse = getString(drUpdRespond["response"]);
@@ -1489,6 +1500,8 @@ namespace SpeechRulesEditor
 		{
 			// Column 1 of a trigger row is the trigger text, as SetBindings also assumes.
 			System.Data.DataRowView drDelete = (DataRowView)lbTriggers.SelectedItem;
+			if (drDelete == null)
+				return;
 			string trigName = drDelete[1].ToString();
 			if (enableWarnings)
 			{
@@ -1516,6 +1529,8 @@ namespace SpeechRulesEditor
 		private void btnDelResponse_Click(object sender, System.EventArgs e)
 		{
 			System.Data.DataRowView drDelete = (DataRowView)lbResponses.SelectedItem;
+			if (drDelete == null)
+				return;
 			string resName = drDelete[1].ToString();
 			if (enableWarnings)
 			{
@@ -1644,6 +1659,8 @@ namespace SpeechRulesEditor
 				return;
 
 			System.Data.DataRowView drUpdTrigger = (DataRowView)lbTriggers.SelectedItem;
+			if (drUpdTrigger == null)
+				return;
 			string oldTrigger = drUpdTrigger[1].ToString();
 			// Unchanged text needs no confirmation or rebinding.
 			if (oldTrigger == updateTrigger)
@@ -1667,7 +1684,14 @@ namespace SpeechRulesEditor
 					return;
 				}
 			}
-			drUpdTrigger["trigger"] = updateTrigger;
+			try
+			{
+				drUpdTrigger["trigger"] = updateTrigger;
+			}
+			catch (ConstraintException)
+			{
+				return;
+			}
 			txtNewTrigger.Text = "";
 			dirtyData = true;
 			curSel = lbTriggers.SelectedIndex;
@@ -1710,7 +1734,14 @@ namespace SpeechRulesEditor
 					return;
 				}
 			}
-			drUpdRule["rule"] = updateRule;
+			try
+			{
+				drUpdRule["rule"] = updateRule;
+			}
+			catch (ConstraintException)
+			{
+				return;
+			}
 			txtNewRule.Text = "";
 			dirtyData = true;
 			curSel = lbRules.SelectedIndex;

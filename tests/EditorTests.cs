@@ -238,6 +238,9 @@ namespace SpeechRulesEditor.Tests
 			Type("txtNewRule", "Trader");
 			Click("btnEditRule");
 			Assert.Equal(new[] { "{Default Rule}", "Alpha", "Trader" }, Items("lbRules"));
+			Type("txtNewRule", "alpha");
+			Click("btnEditRule");
+			Assert.Equal(new[] { "{Default Rule}", "Alpha", "Trader" }, Items("lbRules"));
 
 			Select("lbRules", "{Default Rule}");
 			foreach (string name in new[] { "btnEditRule", "btnDelRule", "btnAddTrigger", "btnEditTrigger", "btnDelTrigger" })
@@ -295,9 +298,16 @@ namespace SpeechRulesEditor.Tests
 			Click("btnAddTrigger");
 			Assert.Contains("Add Error", shown);
 			Assert.Empty(Items("lbTriggers"));
+			Type("txtNewTrigger", "hey");
+			Click("btnEditTrigger");
+			Click("btnDelTrigger");
 
 			Warnings(false);
 			Select("lbRules", "Merchant");
+			Select("lbTriggers", "hello");
+			Type("txtNewTrigger", "Good Day");
+			Click("btnEditTrigger");
+			Assert.Equal(new[] { "good day", "hello" }, Items("lbTriggers"));
 			Select("lbTriggers", "hello");
 			Type("txtNewTrigger", "Hi");
 			Click("btnEditTrigger");
@@ -313,6 +323,8 @@ namespace SpeechRulesEditor.Tests
 			ReadQuietly();
 			AddRule("Merchant");
 			Select("lbRules", "Merchant");
+			Click("btnEditResponse");
+			Click("btnDelResponse");
 			Type("txtNewResponse", "");
 			Type("txtNPCName", "Bob");
 			Type("txtQuestObject", "");
@@ -387,6 +399,11 @@ namespace SpeechRulesEditor.Tests
 			Assert.Equal(Selected("lbRules")[0], Selected("lbResponses")[0]);
 			Select("lbRules", "{Default Rule}");
 			Assert.Empty(Items("lbTriggers"));
+
+			File.WriteAllText(mergeFile, "<dsSpeechRules><dtRules>");
+			Click("btnMergeXML");
+			Assert.Equal("Error Reading XML", shown.Last());
+			Assert.Equal(new[] { "{Default Rule}", "Guard" }, Items("lbRules"));
 		}
 
 		[Fact]
